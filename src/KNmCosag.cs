@@ -51,9 +51,9 @@ namespace KNmCosagBD
             // is logged in again with the last login input, so this only works after both
             // Set_Appserver and ProgramLogin have succeeded once.
             Set_Appserver(g_valueA, g_valueB);
-            // A status of 1 from the login is treated as failure and its error text is raised; any
-            // other status, including the 0 returned after a connection or timeout failure, lets
-            // the retry go ahead.
+            // A status of 1 from the login, also returned after a connection or timeout failure, is
+            // treated as failure and its error text is raised; any other status lets the retry go
+            // ahead.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
@@ -63,12 +63,14 @@ namespace KNmCosagBD
 
         /// <summary>
         /// Stores the connection values so a reconnect can reuse them, then replaces the current
-        /// channel with a new one. The previous channel is not closed here.
+        /// channel with a new one. The previous channel is aborted, as it may have faulted.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+                ((IClientChannel)com).Abort();
             var serviceWrapper = new ServiceWrapper<IKNmCosagWCF>(valueA, valueB);
             com = serviceWrapper.Channel;
         }
@@ -109,16 +111,10 @@ namespace KNmCosagBD
                 }
                 return returnValue;
             }
-            catch (TimeoutException)
+            catch (TimeoutException timeProblem)
             {
-                InicializaServer();
-                var returnValue = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-                if (returnValue == null)
-                {
-                    return DBNull.Value;
-                }
-                return returnValue;
+                // A delta that timed out may already have been applied, so it is not sent again.
+                throw new System.Runtime.InteropServices.COMException(timeProblem.GetType().FullName + this.Message);
             }
             catch (Exception ex)
             {
@@ -222,8 +218,8 @@ namespace KNmCosagBD
             }
             catch (TimeoutException timeProblem)
             {
-                // Unlike the data methods above, a timeout here is not retried; the caller gets
-                // the inactivity message and must log in again.
+                // Unlike AS_GetRecords, a timeout here is not retried; the caller gets the
+                // inactivity message and must log in again.
                 throw new System.Runtime.InteropServices.COMException(timeProblem.GetType().FullName + this.Message);
             }
             catch (Exception ex)
@@ -371,18 +367,17 @@ namespace KNmCosagBD
             }
             catch (CommunicationException ce)
             {
-                // Connection and timeout failures return status 0 with the error text in
-                // p_txtError instead of throwing, so the caller must check the text and not only
-                // the status.
+                // Connection and timeout failures return status 1 with the error text in
+                // p_txtError instead of throwing, as a refused login does.
                 p_data_out = 0;
                 p_txtError = ce.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException timeProblem)
             {
                 p_data_out = 0;
                 p_txtError = timeProblem.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
@@ -590,14 +585,10 @@ namespace KNmCosagBD
                 pDataOUT = objOUT;
                 return intStatus;
             }
-            catch (TimeoutException)
+            catch (TimeoutException timeProblem)
             {
-                InicializaServer();
-                object[] objIN = (object[])pDataIN;
-                object[] objOUT;
-                int intStatus = com.EjecutarSQL(objIN, out objOUT, out pStError);
-                pDataOUT = objOUT;  
-                return intStatus ;
+                // A statement that timed out may already have run, so it is not sent again.
+                throw new System.Runtime.InteropServices.COMException(timeProblem.GetType().FullName + "  " + this.Message);
             }
             catch (Exception ex)
             {

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Text;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace KNmCosagBD.Tests
@@ -39,7 +40,7 @@ namespace KNmCosagBD.Tests
                 gone.Stop();
                 object dataOut;
                 string error;
-                Assert.Equal(0, client.ProgramLogin(new object[] { "ana", "secreto" }, out dataOut, out error));
+                Assert.Equal(1, client.ProgramLogin(new object[] { "ana", "secreto" }, out dataOut, out error));
                 Assert.False(string.IsNullOrEmpty(error));
             }
         }
@@ -132,8 +133,22 @@ namespace KNmCosagBD.Tests
                 // Another session writes to the new server, so the answer can only come from it.
                 object ownerData = "", parameters = DBNull.Value;
                 int errorCount, recsOut;
-                restarted.LoggedIn().AS_ApplyUpdates("Reconnect", new byte[] { 9 }, 0, out errorCount, ref ownerData);
+                var other = restarted.LoggedIn();
+                other.AS_ApplyUpdates("Reconnect", new byte[] { 9 }, 0, out errorCount, ref ownerData);
                 Assert.Equal(new byte[] { 9 }, client.AS_GetRecords("Reconnect", -1, out recsOut, 0, "", ref parameters, ref ownerData));
+                // A delta or statement that times out may have reached the server, so it is not sent again:
+                // the server resumes past the minute of the send timeout, when a call sent again would get through.
+                restarted.Signal("STOP");
+                object dataOut;
+                string error;
+                var sent = new[]
+                {
+                    Task.Run(() => Assert.Throws<COMException>(() => client.AS_ApplyUpdates("Reconnect", new byte[] { 8 }, 0, out errorCount, ref ownerData))),
+                    Task.Run(() => Assert.Throws<COMException>(() => other.EjecutarSQL(new object[] { "delete" }, out dataOut, out error))),
+                };
+                Task.WaitAll(sent, TimeSpan.FromSeconds(90));
+                restarted.Signal("CONT");
+                Assert.All(sent, call => Assert.Contains("ingrese nuevamente", call.Result.Message));
             }
         }
 

@@ -45,6 +45,12 @@ namespace KNmCosagBD.Tests
             process.WaitForExit();
         }
 
+        /// <summary>Suspends (STOP) or resumes (CONT) the process; suspended, it keeps its connections open and calls wait for their timeout.</summary>
+        public void Signal(string signal)
+        {
+            Process.Start("kill", "-" + signal + " " + process.Id).WaitForExit();
+        }
+
         public void Dispose()
         {
             Stop();

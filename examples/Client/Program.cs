@@ -14,8 +14,7 @@ static class Program
         string error;
         int status = client.ProgramLogin(new object[] { args[2], args[3] }, out dataOut, out error);
         Console.WriteLine("ProgramLogin: status " + status + ", error: " + error);
-        // A connection failure also returns status 0, so the error text is checked as well.
-        if (status == 0 && string.IsNullOrEmpty(error))
+        if (status == 0)
         {
             string provider = args[4];
             int errorCount, recsOut;
