@@ -31,8 +31,8 @@ namespace KNmCosagBD
         object g_data_in = null;
         object g_data_out = null;
         string g_Txterror = null;
-        string g_valueA = null;
-        string g_valueB = null;
+        string g_host = null;
+        string g_port = null;
 
         #endregion
 
@@ -50,7 +50,7 @@ namespace KNmCosagBD
             // The channel is rebuilt from the last values passed to Set_Appserver and the session
             // is logged in again with the last login input, so this only works after both
             // Set_Appserver and ProgramLogin have succeeded once.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // A status of 1 from the login, also returned after a connection or timeout failure, is
             // treated as failure and its error text is raised; any other status lets the retry go
             // ahead.
@@ -65,13 +65,13 @@ namespace KNmCosagBD
         /// Stores the connection values so a reconnect can reuse them, then replaces the current
         /// channel with a new one. The previous channel is aborted, as it may have faulted.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             if (com != null)
                 ((IClientChannel)com).Abort();
-            var serviceWrapper = new ServiceWrapper<IKNmCosagWCF>(valueA, valueB);
+            var serviceWrapper = new ServiceWrapper<IKNmCosagWCF>(host, port);
             com = serviceWrapper.Channel;
         }
 
@@ -628,7 +628,7 @@ namespace KNmCosagBD
     {
         #region Propias
 
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         System.DateTime BuscarFechaServidor();
