@@ -71,8 +71,7 @@ namespace KNmCosagBD
             g_port = port;
             if (com != null)
                 ((IClientChannel)com).Abort();
-            var serviceWrapper = new ServiceWrapper<IKNmCosagWCF>(host, port);
-            com = serviceWrapper.Channel;
+            com = new ServiceWrapper<IKNmCosagWCF>(host, port).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
@@ -203,8 +202,7 @@ namespace KNmCosagBD
             }
             try
             {
-                var returnValue = com.AS_DataRequest(ProviderName, objects);
-                return returnValue;
+                return com.AS_DataRequest(ProviderName, objects);
             }
             catch (FaultException fe)
             {
@@ -213,8 +211,7 @@ namespace KNmCosagBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                var returnValue = com.AS_DataRequest(ProviderName, objects);
-                return returnValue;
+                return com.AS_DataRequest(ProviderName, objects);
             }
             catch (TimeoutException timeProblem)
             {
@@ -234,8 +231,7 @@ namespace KNmCosagBD
         {
             try
             {
-                var returnValue = com.AS_GetProviderNames();
-                return returnValue;
+                return com.AS_GetProviderNames();
             }
             catch (FaultException fe)
             {
@@ -244,8 +240,7 @@ namespace KNmCosagBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                var returnValue = com.AS_GetProviderNames();
-                return returnValue;
+                return com.AS_GetProviderNames();
             }
             catch (TimeoutException timeProblem)
             {
@@ -263,8 +258,7 @@ namespace KNmCosagBD
         {
             try
             {
-                var returnValue = com.AS_GetParams(ProviderName, ref OwnerData);
-                return returnValue;
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (FaultException fe)
             {
@@ -273,8 +267,7 @@ namespace KNmCosagBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                var returnValue = com.AS_GetParams(ProviderName, ref OwnerData);
-                return returnValue;
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (TimeoutException timeProblem)
             {
@@ -292,8 +285,7 @@ namespace KNmCosagBD
         {
             try
             {
-                var returnValue = com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
-                return returnValue;
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (FaultException fe)
             {
@@ -302,8 +294,7 @@ namespace KNmCosagBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                var returnValue = com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
-                return returnValue;
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (TimeoutException timeProblem)
             {
@@ -487,7 +478,7 @@ namespace KNmCosagBD
                 object[] objIN = (object[])pArrPrograma;
                 object[] objOut;
                 com.BuscarPathProgramaArreglo(objIN, pStParams, pStTipUsua, pStCodUsua, out objOut);
-                pDataOUT = (object)objOut;
+                pDataOUT = objOut;
             }
             catch (FaultException fe)
             {
@@ -513,8 +504,7 @@ namespace KNmCosagBD
             try
             {
                 object[] objIN = (object[])pDataIN;
-                int intStatus = com.GenerarRMT(objIN);
-                return intStatus;
+                return com.GenerarRMT(objIN);
             }
             catch (FaultException fe)
             {
